@@ -202,14 +202,14 @@ using UnityEngine;
 					while (angle < 180.0f) {
 						Vector2 newDirection = Quaternion.AngleAxis(angle, Vector3.forward) * direction;
 						destination = body.position + newDirection * step;
-						if (IsDestinationValid(destination).status != DestinationStatus.Valid) {
+						if (IsDestinationValid(destination).status == DestinationStatus.Valid) {
 							validDestinationFound = true;
 							direction = newDirection;
 							break;
 						} else {
 							newDirection = Quaternion.AngleAxis(-angle, Vector3.forward) * direction;
 							destination = body.position + newDirection * step;
-							if (IsDestinationValid(destination).status != DestinationStatus.Valid) {
+							if (IsDestinationValid(destination).status == DestinationStatus.Valid) {
 								validDestinationFound = true;
 								direction = newDirection;
 								break;
