@@ -11,7 +11,7 @@ public class JobTests {
         return ((Vector2)component.transform.position).ToString();
     }
 
-    static void Build(params Vector2[] peonPositions) {
+    public static void Build(params Vector2[] peonPositions) {
         Play.Build(InputType.KeyboardQwerty, InputType.KeyboardQwerty, 1, peonPositions);
     }
 
@@ -99,7 +99,7 @@ public class JobTests {
                 for (int j = i + 1; j < positions.Length; j++) Assert.True(Vector2.Distance(positions[i], positions[j]) > 0.59f, frame + ": " + i + " and " + j);
             }
         }
-        Assert.True(Play.peons.Count(p => Vector2.Distance(p.transform.position, start[System.Array.IndexOf(Play.peons, p)]) > 1) > 6);
+        Assert.True(Play.peons.Where((p, i) => Vector2.Distance(p.transform.position, start[i]) > 1).Count() > 6);
     }
 
     [Fact]

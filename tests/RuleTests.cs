@@ -28,14 +28,14 @@ public class RuleTests {
     [InlineData(4, 6)]
     public void TheSequenceGrowsWithThePeonsFound(int peons, int keys) {
         var around = new[] { new Vector2(-5, 0), new Vector2(-6, 1), new Vector2(-7, 0), new Vector2(-6, -1) };
-        Play.Build(InputType.KeyboardQwerty, InputType.KeyboardQwerty, 1, around.Take(peons).ToArray());
+        JobTests.Build(around.Take(peons).ToArray());
         JobTests.Type("E");
         Assert.Equal(keys, Play.Keys(Play.players[0]).Length);
     }
 
     [Fact]
     public void AMonsterCapturedByTheOtherPlayerMakesTheLongestSequence() {
-        Play.Build(InputType.KeyboardQwerty, InputType.KeyboardQwerty, 1, new Vector2(5, 0));
+        JobTests.Build(new Vector2(5, 0));
         JobTests.Type("Keypad0");
         foreach (var key in Play.Keys(Play.players[1])) JobTests.Type(key);
         Play.Run("400");
