@@ -76,7 +76,8 @@ public class JobTests {
         Build(new Vector2(-5, 0));
         Type("E");
         var first = Play.Keys(Player1)[0];
-        Type(new[] { "Alpha1", "Alpha2" }.First(k => "Keys/" + k != first));
+        // A wrong key and a later one let go in the same frame
+        Type(new[] { "Alpha1", "Alpha2" }.First(k => "Keys/" + k != first) + ", Alpha4");
         Assert.False(Player1.IsPreaching);
         Assert.True(Play.Flag(Player1, "Stun"));
         Assert.False(Play.Flag(Play.peons[0], "Paused"));

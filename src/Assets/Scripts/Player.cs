@@ -142,7 +142,7 @@ public class Player : MapIndividual {
 			}
 		} else { // Is preaching
 			foreach (var key in KeySequence.PREACHING_KEYS) {
-				if (player.GetKeyUp(key)) {
+				if (IsPreaching && player.GetKeyUp(key)) {
 					if (currentPreachingSequence.IsKeyValid(key)) {
 						UpdateKeyContainer(false);
 						if (currentPreachingSequence.Complete) {
