@@ -81,7 +81,7 @@ public class Sentinel : Peon {
                         } else {
                             if (distance < raycastResult[0].distance) {
                                 distance = raycastResult[0].distance;
-                                nearestDirection = i;
+                                nearestDirection = -i;
                             }
                         }
 

@@ -123,7 +123,7 @@ using UnityEngine;
 						} else {
 							if (maxDistance < raycastResult[0].distance) {
 								maxDistance = raycastResult[0].distance;
-								maxLookupAngle = angle2;
+								maxLookupAngle = -angle2;
 							}
 						}
 
