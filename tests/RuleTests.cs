@@ -34,7 +34,7 @@ public class RuleTests {
     }
 
     [Fact]
-    public void AMonsterCapturedByTheOtherPlayerMakesTheLongestSequence() {
+    public void AMonsterCapturedByTheOtherPlayerMakesTheLongestSequenceAndThenScoresForTheNewPlayer() {
         JobTests.Build(new Vector2(5, 0));
         JobTests.Type("Keypad0");
         foreach (var key in Play.Keys(Play.players[1])) JobTests.Type(key);
@@ -45,6 +45,11 @@ public class RuleTests {
         Play.Run((int)((monster.x + 6) / 0.06f) + ", D");
         JobTests.Type("E");
         Assert.Equal(6, Play.Keys(Play.players[0]).Length);
+        foreach (var key in Play.Keys(Play.players[0])) JobTests.Type(key);
+        Play.Run("400");
+        Assert.Equal(Play.players[0], Play.peons[0].ConvertingPlayer);
+        Assert.True(Play.peons[0].Captured);
+        Assert.Equal(new[] { 1, 0 }, Play.players.Select(p => p.score));
     }
 
     [Fact]

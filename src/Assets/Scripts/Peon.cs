@@ -44,8 +44,8 @@ using UnityEngine;
 	public bool Captured {
 		get { return captured; }
 		private set {
-			captured = true;
-			ConvertingPlayer.score++;
+			captured = value;
+			ConvertingPlayer.score += value ? 1 : -1;
 		}
 	}
 
@@ -287,6 +287,8 @@ using UnityEngine;
 		listening = false;
 		if (success) {
 			Converted = true;
+			if (Captured) Captured = false;
+			GetComponent<Animator>().SetBool("Captured", false);
 			ConvertingPlayer = sender;
 			ConvertingPlayer.IncreaseRepulsivity();
 
