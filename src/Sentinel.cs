@@ -48,14 +48,14 @@ public class Sentinel : Peon {
                 collider.enabled = false;
                 bool didMove = false;
 
-                float nearestDirection = 0;
+                float maxLookupAngle = 0;
                 if (Physics2D.OverlapPointNonAlloc(target, physicsResult, obstaclesLayerMask) > 0) {
-                    float i = lookupAngle;
+                    float testAngle = lookupAngle;
 
-                    float distance = float.MinValue;
+                    float maxDistance = float.MinValue;
 
-                    while (i < 180) {
-                        Vector2 testDirection1 = ((Vector2)(Quaternion.AngleAxis(i, Vector3.forward) * direction));
+                    while (testAngle < 180) {
+                        Vector2 testDirection1 = ((Vector2)(Quaternion.AngleAxis(testAngle, Vector3.forward) * direction));
                         target = rb.position + testDirection1 * step;
 
                         Vector2 testEnd1 = (Vector2) target + testDirection1 * 10000;
@@ -64,13 +64,13 @@ public class Sentinel : Peon {
                             direction = testDirection1;
                             break;
                         } else {
-                            if (distance < raycastResult[0].distance) {
-                                distance = raycastResult[0].distance;
-                                nearestDirection = i;
+                            if (maxDistance < raycastResult[0].distance) {
+                                maxDistance = raycastResult[0].distance;
+                                maxLookupAngle = testAngle;
                             }
                         }
 
-                        Vector2 testDirection2 = ((Vector2)(Quaternion.AngleAxis(-i, Vector3.forward) * direction));
+                        Vector2 testDirection2 = ((Vector2)(Quaternion.AngleAxis(-testAngle, Vector3.forward) * direction));
                         target = rb.position + testDirection2 * step;
 
                         Vector2 testEnd2 = (Vector2) target + testDirection2 * 10000;
@@ -79,17 +79,17 @@ public class Sentinel : Peon {
                             direction = testDirection2;
                             break;
                         } else {
-                            if (distance < raycastResult[0].distance) {
-                                distance = raycastResult[0].distance;
-                                nearestDirection = -i;
+                            if (maxDistance < raycastResult[0].distance) {
+                                maxDistance = raycastResult[0].distance;
+                                maxLookupAngle = -testAngle;
                             }
                         }
 
-                        i += lookupAngle;
+                        testAngle += lookupAngle;
                     }
 
                     if (!didMove) {
-                        direction = ((Vector2)(Quaternion.AngleAxis(nearestDirection, Vector3.forward) * direction));
+                        direction = ((Vector2)(Quaternion.AngleAxis(maxLookupAngle, Vector3.forward) * direction));
                         target = rb.position + direction * step;
                         didMove = true;
                     }

@@ -97,37 +97,37 @@ using UnityEngine;
 				float maxLookupAngle = 0.0f;
 				if (Physics2D.OverlapPointNonAlloc(destination, physicsResult, obstaclesLayerMask) > 0) {
 					float maxDistance = float.MinValue;
-					float angle2 = lookupAngle;
-					while (angle2 < 180.0f) {
-						Vector2 direction2 = Quaternion.AngleAxis(angle2, Vector3.forward) * direction;
-						destination = body.position + direction2 * step;
-						Vector2 _p2 = (Vector2)destination + direction2 * 10000.0f;
-						if (Physics2D.LinecastNonAlloc(destination, _p2, raycastResult, obstaclesLayerMask) == 0) {
+					float testAngle = lookupAngle;
+					while (testAngle < 180.0f) {
+						Vector2 testDirection1 = Quaternion.AngleAxis(testAngle, Vector3.forward) * direction;
+						destination = body.position + testDirection1 * step;
+						Vector2 testEnd1 = (Vector2)destination + testDirection1 * 10000.0f;
+						if (Physics2D.LinecastNonAlloc(destination, testEnd1, raycastResult, obstaclesLayerMask) == 0) {
 							validDestinationFound = true;
-							direction = direction2;
+							direction = testDirection1;
 							break;
 						} else {
 							if (maxDistance < raycastResult[0].distance) {
 								maxDistance = raycastResult[0].distance;
-								maxLookupAngle = angle2;
+								maxLookupAngle = testAngle;
 							}
 						}
 
-						Vector2 direction3 = Quaternion.AngleAxis(-angle2, Vector3.forward) * direction;
-						destination = body.position + direction3 * step;
-						Vector2 _p3 = (Vector2)destination + direction3 * 10000.0f;
-						if (Physics2D.LinecastNonAlloc(destination, _p3, raycastResult, obstaclesLayerMask) == 0) {
+						Vector2 testDirection2 = Quaternion.AngleAxis(-testAngle, Vector3.forward) * direction;
+						destination = body.position + testDirection2 * step;
+						Vector2 testEnd2 = (Vector2)destination + testDirection2 * 10000.0f;
+						if (Physics2D.LinecastNonAlloc(destination, testEnd2, raycastResult, obstaclesLayerMask) == 0) {
 							validDestinationFound = true;
-							direction = direction3;
+							direction = testDirection2;
 							break;
 						} else {
 							if (maxDistance < raycastResult[0].distance) {
 								maxDistance = raycastResult[0].distance;
-								maxLookupAngle = -angle2;
+								maxLookupAngle = -testAngle;
 							}
 						}
 
-						angle2 += lookupAngle;
+						testAngle += lookupAngle;
 					}
 					if (!validDestinationFound) {
 						direction = Quaternion.AngleAxis(maxLookupAngle, Vector3.forward) * direction;
