@@ -40,8 +40,7 @@ public class Sentinel : Peon {
             direction = Quaternion.AngleAxis(Mathf.Min(5f, angle), axis) * direction;
 
             if (!paused) {
-                var speed = trackingSpeed;
-                var step = speed * Time.fixedDeltaTime;
+                var step = trackingSpeed * Time.fixedDeltaTime;
 
                 Vector3 target = rb.position + direction * step;
 
@@ -55,7 +54,7 @@ public class Sentinel : Peon {
                     float maxDistance = float.MinValue;
 
                     while (testAngle < 180) {
-                        Vector2 testDirection1 = ((Vector2)(Quaternion.AngleAxis(testAngle, Vector3.forward) * direction));
+                        Vector2 testDirection1 = Quaternion.AngleAxis(testAngle, Vector3.forward) * direction;
                         target = rb.position + testDirection1 * step;
 
                         Vector2 testEnd1 = (Vector2) target + testDirection1 * 10000;
@@ -70,7 +69,7 @@ public class Sentinel : Peon {
                             }
                         }
 
-                        Vector2 testDirection2 = ((Vector2)(Quaternion.AngleAxis(-testAngle, Vector3.forward) * direction));
+                        Vector2 testDirection2 = Quaternion.AngleAxis(-testAngle, Vector3.forward) * direction;
                         target = rb.position + testDirection2 * step;
 
                         Vector2 testEnd2 = (Vector2) target + testDirection2 * 10000;
@@ -89,7 +88,7 @@ public class Sentinel : Peon {
                     }
 
                     if (!didMove) {
-                        direction = ((Vector2)(Quaternion.AngleAxis(maxLookupAngle, Vector3.forward) * direction));
+                        direction = Quaternion.AngleAxis(maxLookupAngle, Vector3.forward) * direction;
                         target = rb.position + direction * step;
                         didMove = true;
                     }
@@ -158,8 +157,7 @@ public class Sentinel : Peon {
                 }
             }
 
-            Animator anim = GetComponent<Animator>();
-            anim.SetBool("Aware", IsTracking);
+            GetComponent<Animator>().SetBool("Aware", IsTracking);
         } else {
             visionSprite.gameObject.SetActive(false);
         }
