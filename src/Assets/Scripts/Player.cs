@@ -78,10 +78,10 @@ public class Player : MapIndividual {
 		} else if (currentPreachingSequence != null) {
 			if (clear) {
 				for (int i = 0; i < currentPreachingSequence.Length; i++) {
-					Image imageStart2 = Instantiate(keyImagePrefab);
-					imageStart2.sprite = KeyManager.GetKeySpriteForPlayer(currentPreachingSequence[i], player);
-					imageStart2.SetNativeSize();
-					imageStart2.transform.SetParent(keyContainer, false);
+					Image keyImage = Instantiate(keyImagePrefab);
+					keyImage.sprite = KeyManager.GetKeySpriteForPlayer(currentPreachingSequence[i], player);
+					keyImage.SetNativeSize();
+					keyImage.transform.SetParent(keyContainer, false);
 				}
 			} else {
 				for (int i = 0; i < currentPreachingSequence.CurrentKeyIndex; i++) {
